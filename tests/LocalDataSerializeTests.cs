@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using TALDANEX.Entities.FeatureEntity;
 using TALDANEX.Entities.Geometries;
 using TALDANEX.Entities.Styles;
@@ -17,7 +19,6 @@ namespace TALDANEX.Tests
     /// </summary>
     public class LocalDataSerializeTests : IDisposable
     {
-        // none of "feature", "geometry" or "style" may stand in the path: the readers replace them
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "ld-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
@@ -42,16 +43,29 @@ namespace TALDANEX.Tests
             return style;
         }
 
+        [Serializable]
+        private class NotAMeasure
+        {
+            public static bool Made;
+
+            [OnDeserialized]
+            private void Deserialized(StreamingContext context)
+            {
+                Made = true;
+            }
+        }
+
         [Fact]
         public void ReadFeaturesGivesBackFeaturesWithTheirStyles()
         {
             LocalDataSerialize serialize = new LocalDataSerialize(m_Folder);
-            serialize.Append("map", NewFeature("A1"), NewStyle(Color.Red));
-            serialize.Append("map", NewFeature("B2"));
+            // the folder's name holds "feature": only the file's extension is swapped for ".style"
+            serialize.Append("features", NewFeature("A1"), NewStyle(Color.Red));
+            serialize.Append("features", NewFeature("B2"));
 
             Feature[] features;
             Style[] styles;
-            serialize.ReadFeatures("map", out features, out styles);
+            serialize.ReadFeatures("features", out features, out styles);
 
             Assert.Equal(new[] { "A1", "B2" }, features.Select(f => f.ObjectID).OrderBy(id => id));
             int a1 = Array.FindIndex(features, f => f.ObjectID == "A1");
@@ -65,11 +79,11 @@ namespace TALDANEX.Tests
             LocalDataSerialize serialize = new LocalDataSerialize(m_Folder);
             Geometry geometry = new Geometry();
             geometry.Points.AddRange(new[] { new PointF(1.5f, 2f), new PointF(-3f, 4.25f), new PointF(5f, 6f) });
-            serialize.Append("map", geometry, NewStyle(Color.Blue));
+            serialize.Append("geometry", geometry, NewStyle(Color.Blue));
 
             Geometry[] geometries;
             Style[] styles;
-            serialize.ReadGeometrys("map", out geometries, out styles);
+            serialize.ReadGeometrys("geometry", out geometries, out styles);
 
             Assert.Single(geometries);
             Assert.Equal(geometry.Points, geometries[0].Points);
@@ -82,12 +96,18 @@ namespace TALDANEX.Tests
             LocalDataSerialize serialize = new LocalDataSerialize(m_Folder);
             MeasureLength measure = new MeasureLength();
             serialize.Append("map", measure);
+            // a file of another type is not made into an object
+            using (FileStream other = File.Create(Path.Combine(m_Folder, "map", "other.MeasureLength")))
+            {
+                new BinaryFormatter().Serialize(other, new NotAMeasure());
+            }
 
             MeasureLength[] read;
             serialize.ReadMeasureLength("map", out read);
 
             Assert.False(string.IsNullOrEmpty(measure.ID));
-            Assert.Equal(measure.ID, Assert.Single(read).ID);
+            Assert.Equal(measure.ID, Assert.Single(read, m => m != null).ID);
+            Assert.False(NotAMeasure.Made);
         }
 
         [Fact]
@@ -139,7 +159,8 @@ namespace TALDANEX.Tests
             Directory.CreateDirectory(map);
             // a header of version 2.0 is not read
             File.WriteAllBytes(Path.Combine(map, "V2.feature"), BitConverter.GetBytes(2).Concat(BitConverter.GetBytes(0)).ToArray());
-            // a null style leaves a style file of the header alone
+            // saving again with a null style leaves a style file of the header alone
+            serialize.Append("map", NewFeature("N1"), NewStyle(Color.Red));
             serialize.Append("map", NewFeature("N1"), null);
             File.WriteAllText(Path.Combine(map, "bad.MeasureLength"), "not serialized");
 

@@ -3,6 +3,7 @@ using TALDANEX.Entities.FeatureEntity;
 using TALDANEX.Entities.Styles;
 using System.IO;
 using TALDANEX.Entities.Geometries;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using TALDANEX.Map.Elements;
 
@@ -35,7 +36,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 Directory.CreateDirectory(rootDirectory);
             }
             string full = System.IO.Path.Combine(rootDirectory, fileName);
-            FileStream fsOut = new FileStream(full, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fsOut = new FileStream(full, FileMode.Create, FileAccess.ReadWrite);
             return fsOut;
         }
         // 要素の文件化
@@ -90,6 +91,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 catch
                 {
                     fsostyleOut.Close();
+                    throw;
                 }
             }
             else
@@ -169,6 +171,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 }
                 catch
                 {
+                    throw;
                 }
                 finally
                 {
@@ -197,22 +200,22 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             for (int i = 0; i < files.Length; i++)
             {
                 FileStream fs = new FileStream(files[i].FullName.ToString(), FileMode.Open, FileAccess.Read);
-                BinaryReader reader = new BinaryReader(fs);
-                int major = BitConverter.ToInt32(reader.ReadBytes(4), 0);
-                int minor = BitConverter.ToInt32(reader.ReadBytes(4), 0);
                 try
                 {
+                    BinaryReader reader = new BinaryReader(fs);
+                    int major = BitConverter.ToInt32(reader.ReadBytes(4), 0);
+                    int minor = BitConverter.ToInt32(reader.ReadBytes(4), 0);
                     if (major == 1 && minor == 0)
                     {
                         ft[i] = new Feature();
                         ft[i].LoadFromStream(fs);
-                        fs.Close();
                     }
+                    fs.Close();
                 }
                 catch { ft[i] = null; fs.Close(); }
 
                 string stylename = files[i].FullName.ToString();
-                string styleName = stylename.Replace("feature", "style");
+                string styleName = Path.ChangeExtension(stylename, ".style");
                 bool hasStyle = false;
                 for (int j = 0; j < fileStyles.Length; j++)
                 {
@@ -267,22 +270,22 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             for (int i = 0; i < files.Length; i++)
             {
                 FileStream fs = new FileStream(files[i].FullName.ToString(), FileMode.Open, FileAccess.Read);
-                BinaryReader reader = new BinaryReader(fs);
-                int major = BitConverter.ToInt32(reader.ReadBytes(4), 0);
-                int minor = BitConverter.ToInt32(reader.ReadBytes(4), 0);
 
                 try
                 {
+                    BinaryReader reader = new BinaryReader(fs);
+                    int major = BitConverter.ToInt32(reader.ReadBytes(4), 0);
+                    int minor = BitConverter.ToInt32(reader.ReadBytes(4), 0);
                     if (major == 1 && minor == 0)
                     {
                         GeometryFactory geometryFactory = new GeometryFactory();
                         Geometry ga = geometryFactory.LoadGeometry(fs);
                         ft[i] = ga;
-                        fs.Close();
                     }
+                    fs.Close();
                 }
                 catch { ft[i] = null; fs.Close(); }
-                string stylename = files[i].FullName.ToString().Replace("geometry", "style");
+                string stylename = Path.ChangeExtension(files[i].FullName.ToString(), ".style");
                 bool hasStyle = false;
                 for (int j = 0; j < fileStyles.Length; j++)
                 {
@@ -338,10 +341,11 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 {
                     fs = new FileStream(b, FileMode.Open);
                 }
-                catch { return; }
+                catch { continue; }
                 try
                 {
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new MeasureLengthBinder();
                     measureLength[i] = (MeasureLength)bf.Deserialize(fs);
                 }
                 catch {
@@ -381,7 +385,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 }
             }
             catch
-            { }
+            { throw; }
         }
         /// <summary>
         /// Res the move.
@@ -413,6 +417,21 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             if (Directory.Exists(Path))
             {
                 Directory.Delete(Path, true);
+            }
+        }
+
+        /// <summary>
+        /// Lets a .MeasureLength file make no object but a MeasureLength.
+        /// </summary>
+        private class MeasureLengthBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                if (typeName == typeof(MeasureLength).FullName)
+                {
+                    return typeof(MeasureLength);
+                }
+                throw new SerializationException("Not a MeasureLength: " + typeName);
             }
         }
     }
