@@ -53,10 +53,10 @@ namespace TALDANEX.Map.LocalDataStore
         /// </summary>
         public override void Load(EventArgs e)
         {
-            LocalDataSerialize one = new LocalDataSerialize(FilePath);
+            LocalDataSerialize serialize = new LocalDataSerialize(FilePath);
             Feature[] loadfeature;
             Style[] loadStyle;
-            one.ReadFeatures(string.Empty,out loadfeature,out loadStyle);
+            serialize.ReadFeatures(string.Empty,out loadfeature,out loadStyle);
             Features features = new Features();
             for (int i = 0, p = loadfeature.Length; i < p; i++)
             {

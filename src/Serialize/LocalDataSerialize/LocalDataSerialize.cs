@@ -29,7 +29,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             get { return m_BaseDirectory; }
             set { m_BaseDirectory = value; }
         }
-        private FileStream CreatDirectory(string rootDirectory, string fileName)
+        private FileStream CreateFile(string rootDirectory, string fileName)
         {
             if (!Directory.Exists(rootDirectory))
             {
@@ -49,7 +49,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
         {
             string featureFileName = feature.ObjectID + ".feature";
             string rootDirectory = System.IO.Path.Combine(m_BaseDirectory, path);
-            FileStream fsOut = CreatDirectory(rootDirectory, featureFileName);
+            FileStream fsOut = CreateFile(rootDirectory, featureFileName);
             BinaryWriter binaryW = new BinaryWriter(fsOut);
             binaryW.Write(version.Major);
             binaryW.Write(version.Minor);
@@ -70,13 +70,13 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             string featureFileName = feature.ObjectID + ".feature";
             string styleFileName = feature.ObjectID + ".style";
             string rootDirectory = System.IO.Path.Combine(m_BaseDirectory, path);
-            FileStream fsofeatueOut = CreatDirectory(rootDirectory, featureFileName);
-            FileStream fsostyleOut = CreatDirectory(rootDirectory, styleFileName);
-            BinaryWriter binaryfW = new BinaryWriter(fsofeatueOut);
+            FileStream fsofeatureOut = CreateFile(rootDirectory, featureFileName);
+            FileStream fsostyleOut = CreateFile(rootDirectory, styleFileName);
+            BinaryWriter binaryfW = new BinaryWriter(fsofeatureOut);
             binaryfW.Write(version.Major);
             binaryfW.Write(version.Minor);
-            feature.SaveToStream(fsofeatueOut);
-            fsofeatueOut.Close();
+            feature.SaveToStream(fsofeatureOut);
+            fsofeatureOut.Close();
             BinaryWriter binarysW = new BinaryWriter(fsostyleOut);
             binarysW.Write(version.Major);
             binarysW.Write(version.Minor);
@@ -107,7 +107,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
         {
             string geometryFileName = Guid.NewGuid() + ".geometry";
             string rootDirectory = System.IO.Path.Combine(m_BaseDirectory, path);
-            FileStream fsoGeometryOut = CreatDirectory(rootDirectory, geometryFileName);
+            FileStream fsoGeometryOut = CreateFile(rootDirectory, geometryFileName);
             BinaryWriter writer = new BinaryWriter(fsoGeometryOut);
             writer.Write(version.Major);
             writer.Write(version.Minor);
@@ -128,8 +128,8 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             string geometryFileName = id + ".geometry";
             string styleFileName = id + ".style";
             string rootDirectory = System.IO.Path.Combine(m_BaseDirectory, path);
-            FileStream fsoGeometryOut = CreatDirectory(rootDirectory, geometryFileName);
-            FileStream fsoStyleOut = CreatDirectory(rootDirectory, styleFileName);
+            FileStream fsoGeometryOut = CreateFile(rootDirectory, geometryFileName);
+            FileStream fsoStyleOut = CreateFile(rootDirectory, styleFileName);
             BinaryWriter writer = new BinaryWriter(fsoGeometryOut);
             writer.Write(version.Major);
             writer.Write(version.Minor);
@@ -156,14 +156,13 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             string MeasureLengthName = id + ".MeasureLength";
             string dir = Path.Combine(m_BaseDirectory, path);
 
-            string fileDir = Path.Combine(dir, MeasureLengthName);
-            if (!File.Exists(fileDir))
+            string filePath = Path.Combine(dir, MeasureLengthName);
+            if (!File.Exists(filePath))
             {
                 //创建文件夹
-                string abbb = Path.GetDirectoryName(fileDir);
-                Directory.CreateDirectory(abbb);
+                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 
-                FileStream fs = new FileStream(fileDir, FileMode.OpenOrCreate);
+                FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate);
                 BinaryFormatter bin = new BinaryFormatter();
                 try
                 {
@@ -214,8 +213,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 }
                 catch { ft[i] = null; fs.Close(); }
 
-                string stylename = files[i].FullName.ToString();
-                string styleName = Path.ChangeExtension(stylename, ".style");
+                string styleName = Path.ChangeExtension(files[i].FullName, ".style");
                 bool hasStyle = false;
                 for (int j = 0; j < fileStyles.Length; j++)
                 {
@@ -279,8 +277,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                     if (major == 1 && minor == 0)
                     {
                         GeometryFactory geometryFactory = new GeometryFactory();
-                        Geometry ga = geometryFactory.LoadGeometry(fs);
-                        ft[i] = ga;
+                        ft[i] = geometryFactory.LoadGeometry(fs);
                     }
                     fs.Close();
                 }
@@ -333,13 +330,13 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             measureLength = new MeasureLength[files.Length];
             for (int i = 0; i < files.Length; i++)
             {
-                string b = files[i].FullName.ToString();
-                if (!File.Exists(b))
+                string fileName = files[i].FullName;
+                if (!File.Exists(fileName))
                     continue;
                 FileStream fs = null;
                 try
                 {
-                    fs = new FileStream(b, FileMode.Open);
+                    fs = new FileStream(fileName, FileMode.Open);
                 }
                 catch { continue; }
                 try
@@ -369,19 +366,19 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 string featureFileName = feature.ObjectID + ".feature";
                 string featureAbsolutePath = Path.Combine(m_BaseDirectory, path);
 
-                string folderPathSand = featureAbsolutePath + "\\" + featureFileName;
-                if (File.Exists(folderPathSand))
+                string featureFilePath = featureAbsolutePath + "\\" + featureFileName;
+                if (File.Exists(featureFilePath))
                 {
-                    File.Delete(folderPathSand);
+                    File.Delete(featureFilePath);
                 }
 
                 string styleFileName = feature.ObjectID + ".style";
                 string styleAbsolutePath = Path.Combine(m_BaseDirectory, path);
 
-                string styleNames = styleAbsolutePath + "\\" + styleFileName;
-                if (File.Exists(styleNames))
+                string styleFilePath = styleAbsolutePath + "\\" + styleFileName;
+                if (File.Exists(styleFilePath))
                 {
-                    File.Delete(styleNames);
+                    File.Delete(styleFilePath);
                 }
             }
             catch
@@ -399,10 +396,10 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 string ID = m_measureLength.ID.ToString();
                 string MeasureLengthName = ID + ".MeasureLength";
                 string featureAbsolutePath = Path.Combine(m_BaseDirectory, path);
-                string folderPathSand = featureAbsolutePath + "\\" + MeasureLengthName;
-                if (File.Exists(folderPathSand))
+                string measureLengthFilePath = featureAbsolutePath + "\\" + MeasureLengthName;
+                if (File.Exists(measureLengthFilePath))
                 {
-                    File.Delete(folderPathSand);
+                    File.Delete(measureLengthFilePath);
                 }
             }
             catch
