@@ -198,7 +198,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             Style[] ts = new Style[files.Length];
             for (int i = 0; i < files.Length; i++)
             {
-                FileStream fs = new FileStream(files[i].FullName.ToString(), FileMode.Open, FileAccess.Read);
+                FileStream fs = new FileStream(files[i].FullName, FileMode.Open, FileAccess.Read);
                 try
                 {
                     BinaryReader reader = new BinaryReader(fs);
@@ -217,7 +217,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 bool hasStyle = false;
                 for (int j = 0; j < fileStyles.Length; j++)
                 {
-                    if (styleName == fileStyles[j].FullName.ToString())
+                    if (styleName == fileStyles[j].FullName)
                     {
                         hasStyle = true;
                         break;
@@ -267,7 +267,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
             Style[] ts = new Style[files.Length];
             for (int i = 0; i < files.Length; i++)
             {
-                FileStream fs = new FileStream(files[i].FullName.ToString(), FileMode.Open, FileAccess.Read);
+                FileStream fs = new FileStream(files[i].FullName, FileMode.Open, FileAccess.Read);
 
                 try
                 {
@@ -282,11 +282,11 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                     fs.Close();
                 }
                 catch { ft[i] = null; fs.Close(); }
-                string stylename = Path.ChangeExtension(files[i].FullName.ToString(), ".style");
+                string stylename = Path.ChangeExtension(files[i].FullName, ".style");
                 bool hasStyle = false;
                 for (int j = 0; j < fileStyles.Length; j++)
                 {
-                    if (stylename == fileStyles[j].FullName.ToString())
+                    if (stylename == fileStyles[j].FullName)
                     {
                         hasStyle = true;
                         break;
@@ -299,7 +299,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                     {
                         fsStyle.Seek(8, System.IO.SeekOrigin.Begin);
                         StyleFactory.version = 2.0f;
-                        ts[i] = StyleFactory.LoadStyle((System.IO.Stream)fsStyle);
+                        ts[i] = StyleFactory.LoadStyle(fsStyle);
                         fsStyle.Close();
                     }
                     catch
