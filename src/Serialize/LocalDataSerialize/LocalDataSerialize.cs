@@ -204,7 +204,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                     BinaryReader reader = new BinaryReader(fs);
                     int major = BitConverter.ToInt32(reader.ReadBytes(4), 0);
                     int minor = BitConverter.ToInt32(reader.ReadBytes(4), 0);
-                    if (major == 1 && minor == 0)
+                    if (major == version.Major && minor == version.Minor)
                     {
                         ft[i] = new Feature();
                         ft[i].LoadFromStream(fs);
@@ -274,7 +274,7 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                     BinaryReader reader = new BinaryReader(fs);
                     int major = BitConverter.ToInt32(reader.ReadBytes(4), 0);
                     int minor = BitConverter.ToInt32(reader.ReadBytes(4), 0);
-                    if (major == 1 && minor == 0)
+                    if (major == version.Major && minor == version.Minor)
                     {
                         GeometryFactory geometryFactory = new GeometryFactory();
                         ft[i] = geometryFactory.LoadGeometry(fs);
