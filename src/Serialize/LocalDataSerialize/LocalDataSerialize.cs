@@ -168,10 +168,6 @@ namespace TALDANEX.Serialize.LocalDataSerialize
                 {
                     bin.Serialize(fs, Ameasure);
                 }
-                catch
-                {
-                    throw;
-                }
                 finally
                 {
                     fs.Close();
